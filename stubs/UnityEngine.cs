@@ -237,7 +237,7 @@ namespace UnityEngine
             var screen = Screen.currentResolution;
             var c = transform.position;
             float half = orthographicSize, halfWidth = half * screen.width / screen.height;
-            return new Ray(new Vector3(c.x + (2 * point.x / screen.width - 1) * halfWidth, c.y + (2 * point.y / screen.height - 1) * half, c.z), new Vector3(0, 0, 1));
+            return new Ray { origin = new Vector3(c.x + (2 * point.x / screen.width - 1) * halfWidth, c.y + (2 * point.y / screen.height - 1) * half, c.z) };
         }
     }
 
@@ -249,10 +249,10 @@ namespace UnityEngine
         internal bool Holds(float x, float y) => Math.Abs(x - transform.position.x) * 2 < size.x && Math.Abs(y - transform.position.y) * 2 < size.y;
     }
 
+    // A ray along +z.
     public struct Ray
     {
-        public Vector3 origin, direction;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction; }
+        public Vector3 origin;
     }
 
     public struct RaycastHit
@@ -262,7 +262,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        // The nearest active collider under a ray along +z.
+        // The nearest active collider under the ray.
         public static bool Raycast(Ray ray, out RaycastHit hit)
         {
             hit = new RaycastHit
