@@ -246,7 +246,12 @@ namespace UnityEngine
         public Vector3 size = Vector3.one;
         public bool isTrigger;
 
-        internal bool Holds(float x, float y) => Math.Abs(x - transform.position.x) * 2 < size.x && Math.Abs(y - transform.position.y) * 2 < size.y;
+        // Whether this box overlaps a box of that size at that point (a point when the size is 0).
+        internal bool Overlaps(Vector3 point, Vector3 boxSize)
+        {
+            var p = transform.position;
+            return Math.Abs(point.x - p.x) * 2 < size.x + boxSize.x && Math.Abs(point.y - p.y) * 2 < size.y + boxSize.y;
+        }
     }
 
     // A ray along +z.
@@ -267,7 +272,7 @@ namespace UnityEngine
         {
             hit = new RaycastHit
             {
-                collider = Engine.Colliders().Where(c => c.Holds(ray.origin.x, ray.origin.y) && c.transform.position.z >= ray.origin.z)
+                collider = Engine.Colliders().Where(c => c.Overlaps(ray.origin, new Vector3()) && c.transform.position.z >= ray.origin.z)
                     .OrderBy(c => c.transform.position.z).FirstOrDefault()
             };
             return hit.collider != null;
@@ -336,7 +341,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
-                    if (!(a.isTrigger || b.isTrigger) || !Overlap(a, b)) continue;
+                    if (!(a.isTrigger || b.isTrigger) || !a.Overlaps(b.transform.position, b.size)) continue;
                     now.Add((a, b));
                     if (!touching.Contains((a, b)))
                     {
@@ -345,12 +350,6 @@ namespace UnityEngine
                     }
                 }
             touching = now;
-        }
-
-        static bool Overlap(Collider a, Collider b)
-        {
-            Vector3 p = a.transform.position, q = b.transform.position;
-            return Math.Abs(p.x - q.x) * 2 < a.size.x + b.size.x && Math.Abs(p.y - q.y) * 2 < a.size.y + b.size.y;
         }
 
         internal static IEnumerable<Collider> Colliders() => scene.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>());
