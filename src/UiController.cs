@@ -254,6 +254,8 @@ public class UiController : MonoBehaviour {
                 if (_g.tag == "goods")
                 {
                     StartCoroutine(del_grub(_g));
+                    // No longer goods, so a second click while it fades starts no second fade.
+                    _g.tag = "Untagged";
                     // The item's name is its save key and must match a child of back/group, or
                     // Find returns null and this throws.
                     PlayerPrefs.SetInt(_g.name, 1);

@@ -111,7 +111,8 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public bool activeInHierarchy => !destroyed && activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public void SetActive(bool value) => activeSelf = value;
-        public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+        // As in the engine, a destroyed object can no longer be used.
+        public T GetComponent<T>() => destroyed ? throw new InvalidOperationException(name + " has been destroyed") : components.OfType<T>().FirstOrDefault();
 
         // Awake runs as the component is added.
         public T AddComponent<T>() where T : Component, new()

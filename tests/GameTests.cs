@@ -135,6 +135,7 @@ public class GameTests
         Assert.Equal(1, PlayerPrefs.GetInt("flower"));
         Assert.True(Ui.Find("back/group/flower").gameObject.activeSelf);
         Assert.InRange(item.GetComponent<SpriteRenderer>().color.a, 0.5f, 0.99f);
+        Click(1110, 540); // again while it fades
         Level0.Run(1.7f);
         Assert.False(item.activeInHierarchy);
         Start();
