@@ -14,7 +14,7 @@ public class PlayerRole : MonoBehaviour
 
     public string _scene;
 
-    AudioSource _mianc;
+    AudioSource _camera_audio;
     // Use this for initialization
     void Awake()
     {
@@ -24,7 +24,7 @@ public class PlayerRole : MonoBehaviour
    void Start () {
         Advertisement.Initialize("YOUR_UNITY_ADS_GAME_ID");
         _animator = GetComponent<Animator>();
-        _mianc = GameObject.Find("Main Camera").GetComponent<AudioSource>();
+        _camera_audio = GameObject.Find("Main Camera").GetComponent<AudioSource>();
     }
     
 	// Update is called once per frame
@@ -74,7 +74,7 @@ public class PlayerRole : MonoBehaviour
     void _state1(int num)
     {
         state = num;
-        _mianc.volume = 1;
+        _camera_audio.volume = 1;
         GetComponent<AudioSource>().volume = 0;
         UiController.open_node("long_press");
         UiController.open_node("open_back");
@@ -82,7 +82,7 @@ public class PlayerRole : MonoBehaviour
     void _state2(int num)
     {
         state = num;
-        _mianc.volume = 0.45f;
+        _camera_audio.volume = 0.45f;
         GetComponent<AudioSource>().volume = 1;
     }
     /// <summary>
@@ -91,7 +91,7 @@ public class PlayerRole : MonoBehaviour
     void _state3 (int num)
     {
         state = num;
-        _mianc.volume = 0.78f;
+        _camera_audio.volume = 0.78f;
         GetComponent<AudioSource>().volume = 0;
         UiController.close_node("long_press");
         UiController.close_node("open_back");
