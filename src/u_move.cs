@@ -40,12 +40,12 @@ public class u_move : MonoBehaviour {
         }
         transform.position = new Vector3(Speed * Time.deltaTime + transform.position.x, transform.position.y, transform.position.z);
     }
-    private void OnTriggerEnter(Collider E_collision)
+    private void OnTriggerEnter(Collider collision)
     {
         // Set on any trigger, even not by the hero; press reads it as the first dialogue row id.
         CurrentUnitId = unit_ID;
         // Only while walking (state 2), so a unit reached during dialogue starts nothing.
-        if (E_collision.tag == "role" && PlayerRole.state==2)
+        if (collision.tag == "role" && PlayerRole.state==2)
         {
             switch (gameObject.tag)
             {
@@ -61,9 +61,9 @@ public class u_move : MonoBehaviour {
     /// <summary>
     /// Destroys only when given 1, so an event can pass other values without effect.
     /// </summary>
-    void _del(int _if)
+    void _del(int num)
     {
-        if(_if == 1)
+        if(num == 1)
         {
             Destroy(this.gameObject);
         }
