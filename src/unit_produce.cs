@@ -6,9 +6,9 @@ using UnityEngine;
 public class unit_produce : MonoBehaviour {
     public int _unit;
     float Spacetime;
-    string _frefab;
-    int frefab_num;
-    float now;
+    string _prefab;
+    int prefab_num;
+    float next_time;
     // Use this for initialization
     void Start () {
         // Each unit sets a prefab prefix and count; unlisted values leave the prefix null and
@@ -16,47 +16,47 @@ public class unit_produce : MonoBehaviour {
         switch (_unit)
         {
             case 0:
-                _frefab = "scene0_";
-                frefab_num = 2;
+                _prefab = "scene0_";
+                prefab_num = 2;
                 break;
             case 1:
-                _frefab = "scene1_";
-                frefab_num = 4;
+                _prefab = "scene1_";
+                prefab_num = 4;
                 break;
             case 2:
-                _frefab = "scene2_";
-                frefab_num = 6;
+                _prefab = "scene2_";
+                prefab_num = 6;
                 break;
             case 3:
-                _frefab = "scene3_";
-                frefab_num = 7;
+                _prefab = "scene3_";
+                prefab_num = 7;
                 break;
             case 4:
-                _frefab = "scene4_";
-                frefab_num = 3;
+                _prefab = "scene4_";
+                prefab_num = 3;
                 break;
             case 5:
-                _frefab = "scene5_";
-                frefab_num = 7;
+                _prefab = "scene5_";
+                prefab_num = 7;
                 break;
             case 6:
-                _frefab = "scene6_";
-                frefab_num = 2;
+                _prefab = "scene6_";
+                prefab_num = 2;
                 break;
             case 7:
-                _frefab = "scene7_";
-                frefab_num = 2;
+                _prefab = "scene7_";
+                prefab_num = 2;
                 break;
             case 101:
-                _frefab = "role1_";
-                frefab_num = 1;
+                _prefab = "role1_";
+                prefab_num = 1;
                 break;
         }
     }
     // Update is called once per frame
     void Update () {
         // Checked every fifth frame, so a spawn may come a few frames after the interval ends.
-        if (Time.frameCount % 5 == 0 && Time.time > now)
+        if (Time.frameCount % 5 == 0 && Time.time > next_time)
         {
             // States 0 to 3 all spawn; other states skip spawning, but the timer below still
             // restarts.
@@ -77,28 +77,26 @@ public class unit_produce : MonoBehaviour {
             }
             _time();
             // Spacetime is 0 before the first _time, so the first spawn comes at once.
-            now = Time.time + Spacetime;
+            next_time = Time.time + Spacetime;
         }
     }
 
     void _produce()
     {
-        // The int Range leaves out its upper bound, so +1 makes it 1 to frefab_num, e.g. scene2_1
+        // The int Range leaves out its upper bound, so +1 makes it 1 to prefab_num, e.g. scene2_1
         // to scene2_6.
-        int i = UnityEngine.Random.Range(1, frefab_num + 1);
-        string a = _frefab + i;
-        string _path = "Frefab/" + a;
-        GameObject unit_frefab = Instantiate(Resources.Load<GameObject>(_path));
+        int i = Random.Range(1, prefab_num + 1);
+        GameObject unit_prefab = Instantiate(Resources.Load<GameObject>("Frefab/" + _prefab + i));
         // Each spawned prefab needs su_move for its start x and height range.
-        float mix_y = unit_frefab.GetComponent<su_move>().mix_y;
-        float max_y = unit_frefab.GetComponent<su_move>().max_y;
-        float _posy = UnityEngine.Random.Range(mix_y, max_y);
-        float _posx = unit_frefab.GetComponent<su_move>().StartX;
+        float mix_y = unit_prefab.GetComponent<su_move>().mix_y;
+        float max_y = unit_prefab.GetComponent<su_move>().max_y;
+        float _posy = Random.Range(mix_y, max_y);
+        float _posx = unit_prefab.GetComponent<su_move>().StartX;
         // The world position is kept on parenting, then set from StartX and a random height.
-        unit_frefab.transform.SetParent(this.transform,true);
-        unit_frefab.transform.localScale = UnityEngine.Vector3.one;
-        unit_frefab.transform.position = new Vector3(_posx,_posy,unit_frefab.transform.position.z);
-        unit_frefab.transform.localRotation = Quaternion.identity;
+        unit_prefab.transform.SetParent(this.transform,true);
+        unit_prefab.transform.localScale = Vector3.one;
+        unit_prefab.transform.position = new Vector3(_posx,_posy,unit_prefab.transform.position.z);
+        unit_prefab.transform.localRotation = Quaternion.identity;
     }
     void _time()
     {
