@@ -14,7 +14,7 @@ public class UiController : MonoBehaviour {
     void Awake()
     {
         // 0.5625 is 9:16; taller screens match width, wider ones match height.
-        if ((float)Screen.currentResolution.height / (float)Screen.currentResolution.width >= 0.5625f)
+        if ((float)Screen.currentResolution.height / Screen.currentResolution.width >= 0.5625f)
         {
             transform.GetComponent<CanvasScaler>().matchWidthOrHeight = 0;
         }
@@ -44,22 +44,22 @@ public class UiController : MonoBehaviour {
         TextAsset file = Resources.Load("Text/story") as TextAsset;
         // Rows split on carriage return, so every row after the first still starts with a newline.
         allitems = file.text.Split("\r"[0]);
-        Array = new string[allitems.Length][];
+        table = new string[allitems.Length][];
         for (int i = 0; i < allitems.Length; i++)
         {
             // Cells split on comma; a comma inside a line would shift the later columns.
-            Array[i] = allitems[i].Split(","[0]);
+            table[i] = allitems[i].Split(","[0]);
         }
     }
 
     
     string GetDataByIdAndName(int nId, string strName)
     {
-        if (Array.Length <= 0)
+        if (table.Length <= 0)
             return string.Empty;
 
-        int row = Array.Length;
-        int col = Array[0].Length;
+        int row = table.Length;
+        int col = table[0].Length;
 
         // Row 0 holds the column names, so the search starts at row 1.
         for (int i = 1; i < row; ++i)
@@ -67,15 +67,15 @@ public class UiController : MonoBehaviour {
             // The id is matched with its leading newline, e.g. id 7 matches "\n7", from the split
             // above.
             string id = string.Format("\n{0}", nId);
-            if(Array[i][0] == id)
+            if(table[i][0] == id)
             {
                 for (int j = 0; j < col; ++j)
                 {
-                    if (Array[0][j] == strName)
+                    if (table[0][j] == strName)
                     {
                         // A row shorter than the header throws here when the column is past its
                         // end.
-                        return Array[i][j];
+                        return table[i][j];
                     }
                 }
             }
@@ -135,9 +135,9 @@ public class UiController : MonoBehaviour {
     {
         ui_transform.Find("wait_deve").gameObject.SetActive(true);
         // The notice hides again after 1.5 seconds.
-        Invoke("aa",1.5f);
+        Invoke("hide_wait",1.5f);
     }
-    void aa()
+    void hide_wait()
     {
         ui_transform.Find("wait_deve").gameObject.SetActive(false);
     }
@@ -150,7 +150,7 @@ public class UiController : MonoBehaviour {
             ui_transform.Find("story").gameObject.SetActive(false);
         }
         press_display();
-        grub();
+        grab();
         display();
     }
 
@@ -178,7 +178,7 @@ public class UiController : MonoBehaviour {
     }
     int press_num;
     int say_id;
-    string[][] Array;
+    string[][] table;
     string[] allitems;
     void role_say(int rs_id)
     {
@@ -240,7 +240,7 @@ public class UiController : MonoBehaviour {
     /// <summary>
     /// 物品拾取
     /// </summary>
-    void grub()
+    void grab()
     {
         if (Input.GetMouseButtonDown(0))
         {
@@ -249,11 +249,10 @@ public class UiController : MonoBehaviour {
             
             if (Physics.Raycast(_ray, out _raycast))
             {
-                GameObject _g;
-                _g = _raycast.collider.gameObject;
+                GameObject _g = _raycast.collider.gameObject;
                 if (_g.tag == "goods")
                 {
-                    StartCoroutine(del_grub(_g));
+                    StartCoroutine(del_grab(_g));
                     // No longer goods, so a second click while it fades starts no second fade.
                     _g.tag = "Untagged";
                     // The item's name is its save key and must match a child of back/group, or
@@ -266,7 +265,7 @@ public class UiController : MonoBehaviour {
 
         }
     }
-    IEnumerator del_grub(GameObject _g)
+    IEnumerator del_grab(GameObject _g)
     {
         Color _c = _g.GetComponent<SpriteRenderer>().color;
         // About 50 steps 0.03 s apart, near 1.5 seconds, before the object is destroyed.
@@ -277,6 +276,6 @@ public class UiController : MonoBehaviour {
             yield return new WaitForSeconds(0.03f);
         }
         Destroy(_g);
-        StopCoroutine(del_grub(_g));
+        StopCoroutine(del_grab(_g));
     }
 }
